@@ -1,0 +1,15 @@
+using XSI;
+
+namespace polygon_planar_filler
+{
+    public partial class MyDic
+    {
+        /// <summary>
+        /// Valid only while m_ref resolves to a known class ID.
+        /// </summary>
+        public bool IsValid()
+        {
+            return m_ref.GetClassID() != siClassID.siUnknownID;
+        }
+    }
+}
