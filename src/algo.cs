@@ -8,6 +8,7 @@ namespace polygon_planar_filler
     public unsafe partial class algo
     {
         public static CString PLUGIN_NAME { get; } = new CString("poly_planer_filer");
+        static Application application = new Application();
 
         /// <summary>
         /// Each element of mesh1Points is cast to a CRefArray and read at items 0 and 1, so every
