@@ -218,10 +218,6 @@ namespace polygon_planar_filler
                 if (i == 0)
                 {
                     closestDistance = distance;
-                    // The reference is overwritten with the difference vector, so every later
-                    // candidate is measured against that vector rather than against the original
-                    // position.
-                    refPointPos.Copy(pointPos);
                     pointIndex = 0;
                 }
                 else
@@ -233,7 +229,6 @@ namespace polygon_planar_filler
                         && distance != 0)
                     {
                         closestDistance = distance;
-                        refPointPos.Copy(pointPos);
                         pointIndex = i;
                     }
                 }

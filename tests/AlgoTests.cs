@@ -31,6 +31,13 @@ namespace polygon_planar_filler.Tests
         }
 
         [Fact]
+        public void findNearestPointMeasuresEveryEntryFromTheReference()
+        {
+            object[] points = { refs(vertex(0, 0, 0)), refs(vertex(5, 0, 0)), refs(vertex(8, 0, 0)) };
+            Assert.Equal(2, algo.findNearestPoint(refs(vertex(10, 0, 0)), points, new Math.CVector3(1, 0, 0)));
+        }
+
+        [Fact]
         public void isValidOnlyForKnownReferences()
         {
             Assert.True(new MyDic(vertex(0, 0, 0)).IsValid());
