@@ -10,6 +10,12 @@ namespace polygon_planar_filler
         public static CString PLUGIN_NAME { get; } = new CString("poly_planer_filer");
         static Application application = new Application();
 
+        public static bool XSILoadPlugin(PluginRegistrar in_reg)
+        {
+            in_reg.PutName(PLUGIN_NAME);
+            return true;
+        }
+
         /// <summary>
         /// Each element of mesh1Points is cast to a CRefArray and read at items 0 and 1, so every
         /// entry must hold at least two vertices. Item 0 is counted into samplesMesh1 and item 1

@@ -82,6 +82,16 @@ namespace XSI
             Console.WriteLine(message);
         }
     }
+
+    public class PluginRegistrar
+    {
+        public CString Name { get; private set; }
+
+        public void PutName(CString name)
+        {
+            Name = name;
+        }
+    }
 }
 
 namespace XSI.MATH

@@ -24,6 +24,14 @@ namespace polygon_planar_filler.Tests
         }
 
         [Fact]
+        public void loadRegistersThePluginName()
+        {
+            PluginRegistrar registrar = new PluginRegistrar();
+            Assert.True(algo.XSILoadPlugin(registrar));
+            Assert.Equal("poly_planer_filer", registrar.Name.ToString());
+        }
+
+        [Fact]
         public void countPolyBonesCountsEachPositionOnce()
         {
             Assert.Equal(2, algo.countPolyBones(refs(vertex(1, 2, 3), vertex(4, 5, 6), vertex(1, 2, 3))));
