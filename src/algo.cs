@@ -229,8 +229,9 @@ namespace polygon_planar_filler
                 else
                 {
                     // Zero and negative dot products never replace the current best, so points
-                    // level with or behind refVector are ignored.
-                    if (distance < closestDistance 
+                    // level with or behind refVector are ignored; a start that isn't positive gives
+                    // way to the first positive one.
+                    if ((distance < closestDistance || closestDistance <= 0)
                         && distance > 0
                         && distance != 0)
                     {

@@ -43,6 +43,8 @@ namespace polygon_planar_filler.Tests
         {
             object[] points = { refs(vertex(0, 0, 0)), refs(vertex(5, 0, 0)), refs(vertex(8, 0, 0)) };
             Assert.Equal(2, algo.findNearestPoint(refs(vertex(10, 0, 0)), points, new Math.CVector3(1, 0, 0)));
+            // Entry 0 as its own reference starts at a zero dot product, which a positive one still beats.
+            Assert.Equal(1, algo.findNearestPoint(points[0], points, new Math.CVector3(-1, 0, 0)));
         }
 
         [Fact]
