@@ -5,7 +5,7 @@ using Math = XSI.MATH;
 
 namespace polygon_planar_filler
 {
-    public unsafe partial class algo
+    public partial class algo
     {
         public static CString PLUGIN_NAME { get; } = new CString("poly_planer_filer");
         static Application application = new Application();
@@ -248,7 +248,7 @@ namespace polygon_planar_filler
         /// Counts distinct vertex positions in one CRefArray, using the same text keys as
         /// compareMeshes. An empty array gives 0.
         /// </summary>
-        public unsafe static int countPolyBones(object points)
+        public static int countPolyBones(object points)
         {
             Dictionary<string, KeyValuePair<Math.CVector3, int>> samples =
                 new Dictionary<string, KeyValuePair<Math.CVector3, int>>();
@@ -292,7 +292,7 @@ namespace polygon_planar_filler
         /// Joins the message with the three numbers in the order message3, message2, message1,
         /// separated by ", ". Iteration 0 adds nothing. Always returns 0.
         /// </summary>
-        public unsafe static int reportProgress(string message, float message3, float message2, int message1)
+        public static int reportProgress(string message, float message3, float message2, int message1)
         {
             string resultText = message;
             for (int i = 0; i < 4; i++)
