@@ -73,13 +73,9 @@ namespace polygon_planar_filler
                     // There doesn't exist a key entry for vert1 so we create one
                     if (samples.ContainsKey(posKey) == false)
                     {
-                        // The first sighting of a position is stored with a count of 1. The
-                        // default pair added first is overwritten at once.
-                        vertNumPair = new KeyValuePair<int, Math.CVector3>();
-                        samples.Add(posKey, vertNumPair);
-                        vertNumPair = samples[posKey];
+                        // The first sighting of a position is stored with a count of 1.
                         vertNumPair = new KeyValuePair<int, Math.CVector3>(1, vert1);
-                        samples[posKey] = vertNumPair;
+                        samples.Add(posKey, vertNumPair);
                     }
                     else
                     {
@@ -270,11 +266,8 @@ namespace polygon_planar_filler
                     // The count only goes up on a new key, so repeated positions add nothing.
                     numBones = numBones + 1;
                     
-                    vertNumPair = new KeyValuePair<Math.CVector3, int>();
-                    samples.Add(posKey, vertNumPair);
-                    vertNumPair = samples[posKey];
                     vertNumPair = new KeyValuePair<Math.CVector3, int>(vert1, 1);
-                    samples[posKey] = vertNumPair;
+                    samples.Add(posKey, vertNumPair);
                 }
                 else
                 {
