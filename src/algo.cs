@@ -124,7 +124,6 @@ namespace polygon_planar_filler
                             }
                             if (vertMatch == false) similarPositions.Add(meshVert1Pos);
                         }
-                        else continue;
                     }
                     // The position shows up a different number of times in each mesh
                     else
@@ -228,8 +227,7 @@ namespace polygon_planar_filler
                     // level with or behind refVector are ignored; a start that isn't positive gives
                     // way to the first positive one.
                     if ((distance < closestDistance || closestDistance <= 0)
-                        && distance > 0
-                        && distance != 0)
+                        && distance > 0)
                     {
                         closestDistance = distance;
                         pointIndex = i;
